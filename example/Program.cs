@@ -32,7 +32,11 @@ bool Run(string[] w, string rest) {
             World.Chest(At(), Enumerable.Range(0, (w.Length - 3) / 2).Select(i => (w[3 + i * 2], int.Parse(w[4 + i * 2]))).ToArray()); break;
         case "ward": World.Ward(At(), F(3)); break;
         case "walk": World.Walk(At()); break;
-        case "use": if (!World.Use()) Console.WriteLine("Nothing to use here."); break;
+        case "use":
+            bool used = false;
+            Engine.Step(() => used = World.Use());
+            if (!used) Console.WriteLine("Nothing was opened.");
+            return true;
         case "click": if (!World.Click(rest)) Console.WriteLine("No control on screen starts with \"" + rest + "\"."); break;
         case "field": if (!World.Field(int.Parse(w[1]))) Console.WriteLine("No such text field on screen."); break;
         case "type": Engine.Type(rest); break;

@@ -259,8 +259,11 @@ namespace StandIn {
         public static void Key(KeyCode key) { keysDown.Add(key); Queue(new Event { type = EventType.KeyDown, keyCode = key }); }
 
         public static void Step() => Step(FrameSeconds);
-        public static void Step(float seconds) {
+        /// <summary>A frame in which the host acts first (the player's input), then Update, OnGUI and a repaint.</summary>
+        public static void Step(Action input) => Step(FrameSeconds, input);
+        public static void Step(float seconds, Action input = null) {
             Time.frameCount++; Time.deltaTime = seconds; Time.unscaledTime += seconds;
+            input?.Invoke();
             foreach (var b in Active()) b.Send("Update");
             keysDown.Clear();
             while (pending.Count > 0) Gui(pending.Dequeue());

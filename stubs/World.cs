@@ -121,7 +121,7 @@ namespace StandIn {
             var player = Player.m_localPlayer;
             var piece = Object.FindObjectsOfType<Piece>().OrderBy(p => Vector3.Distance(p.transform.position, player.transform.position)).FirstOrDefault();
             if (!piece || Vector3.Distance(piece.transform.position, player.transform.position) > player.m_maxInteractDistance) return false;
-            return piece.GetComponent<Interactable>()?.Interact(player, false, false) ?? false;
+            return piece.GetComponentInParent<Interactable>()?.Interact(player, false, false) ?? false;
         }
 
         /// <summary>Clicks the centre of the first control of the last repaint whose text starts with the prefix.</summary>
