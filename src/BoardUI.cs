@@ -16,7 +16,7 @@ internal sealed class BoardUI {
  /// </summary>
  internal static int SuppressThrough;
  internal void Dispose(){Close();art?.Dispose();art=null;}
- internal void Show(Board board){Close();Catalog.Refresh();Target=board;Load(board.Raw);status="Shared requests. Changes are saved only when you press Save.";}
+ internal void Show(Board board){Close();Catalog.Refresh();Target=board;status="Shared requests. Changes are saved only when you press Save.";Load(board.Raw);}
  /// <summary>
  /// If decoding fails, data stays null. Save then returns early and Draw shows only the status, so
  /// nothing is written back.

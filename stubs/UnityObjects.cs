@@ -26,7 +26,8 @@ namespace UnityEngine {
             else if (o is Component c) c.gameObject.RemoveComponent(c);
             else o.destroyed = true;
         }
-        public static void DontDestroyOnLoad(Object o) { }
+        /// <summary>Keeps the object's root when the world it was made in ends.</summary>
+        public static void DontDestroyOnLoad(Object o) { if (o is GameObject g || o is Component c && (g = c.gameObject) != null) g.transform.root.gameObject.kept = true; }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
@@ -70,6 +71,7 @@ namespace UnityEngine {
         internal static readonly List<GameObject> live = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
+        internal bool kept;
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
@@ -196,6 +198,7 @@ namespace UnityEngine {
     public class Transform : Component, System.Collections.IEnumerable {
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
+        public Transform root => parent == null ? this : parent.root;
         public Vector3 localPosition = Vector3.zero, localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
         public int childCount => children.Count;

@@ -10,9 +10,12 @@ namespace StandIn {
         public const long PlayerId = 1001, OtherPlayerId = 2002;
         public static readonly string[] SpiceRackPieces = { "spicerackDestruction.01_Cube.082_Cube.011", "spicerackDestruction.10_Cube.082_Cube.168", "spicerackDestruction.02_Cube.082_Cube.019", "spicerackDestruction.06_Cube.082_Cube.061" };
 
-        /// <summary>Destroys every object of the last world and builds a new one, with the local player at the origin.</summary>
+        /// <summary>Ends the game: destroys every object, including those kept across worlds, such as loaded plug-ins.</summary>
+        public static void Quit() { foreach (var root in GameObject.live.Where(g => g.transform.parent == null).ToList()) Object.Destroy(root); }
+
+        /// <summary>Ends the last world, keeping only what was kept with DontDestroyOnLoad, and builds a new one, with the local player at the origin.</summary>
         public static void Create() {
-            foreach (var root in GameObject.live.Where(g => g.transform.parent == null).ToList()) Object.Destroy(root);
+            foreach (var root in GameObject.live.Where(g => g.transform.parent == null && !g.kept).ToList()) Object.Destroy(root);
             GUIUtility.keyboardControl = GUIUtility.hotControl = 0;
             Shader.Register("Standard", "_Color", "_MainTex", "_BumpMap", "_Glossiness", "_Metallic", "_EmissionColor");
             Shader.Register("Custom/StaticRock", "_Color", "_MainTex", "_BumpMap", "_Glossiness");
@@ -87,7 +90,10 @@ namespace StandIn {
         }
 
         /// <summary>Loads a plug-in as the loader does: a game object with the plug-in component.</summary>
-        public static T Load<T>() where T : BepInEx.BaseUnityPlugin => new GameObject("BepInEx_Manager", typeof(T)).GetComponent<T>();
+        public static T Load<T>() where T : BepInEx.BaseUnityPlugin {
+            var manager = new GameObject("BepInEx_Manager"); Object.DontDestroyOnLoad(manager);
+            return manager.AddComponent<T>();
+        }
 
         /// <summary>The local player builds a piece from a prefab, here: a new networked object that this peer owns, with the player as its creator.</summary>
         public static GameObject Build(GameObject prefab, Vector3 at) {
