@@ -10,10 +10,7 @@ namespace BepInEx {
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class BepInPlugin : Attribute {
-        public string GUID { get; }
-        public string Name { get; }
-        public string Version { get; }
-        public BepInPlugin(string guid, string name, string version) { GUID = guid; Name = name; Version = version; }
+        public BepInPlugin(string guid, string name, string version) { }
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour {
@@ -29,8 +26,7 @@ namespace BepInEx.Configuration {
 
     public sealed class ConfigEntry<T> : ConfigEntryBase {
         public T Value { get; set; }
-        public string Description { get; }
-        internal ConfigEntry(T value, string description) { Value = value; Description = description; }
+        internal ConfigEntry(T value) { Value = value; }
         public override void SetSerializedValue(string value) => Value = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value);
     }
 
@@ -40,7 +36,7 @@ namespace BepInEx.Configuration {
         public ConfigEntryBase this[string key] => entries.TryGetValue(key, out var e) ? e : null;
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) {
             if (entries.TryGetValue(key, out var e)) return (ConfigEntry<T>)e;
-            var entry = new ConfigEntry<T>(defaultValue, description);
+            var entry = new ConfigEntry<T>(defaultValue);
             entries[key] = entry;
             return entry;
         }

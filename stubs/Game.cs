@@ -75,7 +75,6 @@ public class ItemDrop : MonoBehaviour {
         public class SharedData {
             public string m_name = "";
             public float m_food;
-            public int m_maxStackSize = 1;
             public Sprite[] m_icons = new Sprite[0];
             public PieceTable m_buildPieces;
         }
@@ -151,7 +150,6 @@ public class Inventory {
 }
 
 public class Container : MonoBehaviour {
-    public string m_name = "$piece_chest";
     /// <summary>A private chest opens only for the player who built it.</summary>
     public bool m_private;
     Inventory m_inventory;

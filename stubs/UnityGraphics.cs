@@ -90,7 +90,6 @@ namespace UnityEngine {
         }
         public bool HasProperty(string property) => shader != null && shader.properties.Contains(property);
         public void SetFloat(string property, float value) => values[property] = value;
-        public float GetFloat(string property) => values.TryGetValue(property, out var v) && v is float f ? f : 0;
         public void SetColor(string property, Color value) => values[property] = value;
         public Color GetColor(string property) => values.TryGetValue(property, out var v) && v is Color c ? c : Color.white;
         public void SetTexture(string property, Texture value) => values[property] = value;
@@ -98,9 +97,7 @@ namespace UnityEngine {
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureScale = Vector2.one, mainTextureOffset = Vector2.zero;
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public struct CombineInstance {
@@ -149,7 +146,7 @@ namespace UnityEngine {
     public class Renderer : Component {
         public Material[] sharedMaterials = new Material[0];
         public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
-        public bool enabled = true, receiveShadows = true;
+        public bool receiveShadows = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
     }
 

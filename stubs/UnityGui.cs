@@ -101,9 +101,7 @@ namespace UnityEngine {
                 drawn.Add(new Drawn { Kind = kind, Text = text ?? "", Rect = screen, Enabled = enabled });
         }
 
-        public static void Label(Rect position, string text) => Label(position, text, skin.label);
         public static void Label(Rect position, string text, GUIStyle style) => Record("label", text, position);
-        public static bool Button(Rect position, string text) => Button(position, new GUIContent(text), skin.button);
         public static bool Button(Rect position, string text, GUIStyle style) => Button(position, new GUIContent(text), style);
         public static bool Button(Rect position, GUIContent content, GUIStyle style) {
             controlId++; Record("button", content.text, position); return Clicked(position);

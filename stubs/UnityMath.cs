@@ -10,11 +10,9 @@ namespace UnityEngine {
         public static Vector2 one => new Vector2(1, 1);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
     public struct Vector3 {
@@ -103,7 +101,6 @@ namespace UnityEngine {
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
         public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
@@ -115,8 +112,6 @@ namespace UnityEngine {
     public struct Rect {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public float xMin => x;
-        public float yMin => y;
         public float xMax => x + width;
         public float yMax => y + height;
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);
@@ -135,7 +130,6 @@ namespace UnityEngine {
         public Vector3 center, size;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
         public Vector3 extents => size * .5f;
-        public Vector3 min => center - extents;
         public Vector3 max => center + extents;
     }
 
@@ -153,16 +147,12 @@ namespace UnityEngine {
     }
 
     public static class Debug {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
     }
 
     public static class Time {
         public static int frameCount { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float time => unscaledTime;
-        public static float deltaTime { get; internal set; }
     }
 
     public static class Screen {

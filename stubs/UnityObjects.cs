@@ -73,9 +73,7 @@ namespace UnityEngine {
         bool active = true;
         internal bool kept;
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types) {
             this.name = name;
             Attach(types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
@@ -176,7 +174,6 @@ namespace UnityEngine {
                 if (awake && gameObject.activeInHierarchy) Send(value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
         internal void Wake() {
             if (!awake) { awake = true; Send("Awake"); }
             if (isEnabled && gameObject.activeInHierarchy) Send("OnEnable");
@@ -195,15 +192,12 @@ namespace UnityEngine {
 
     public class MonoBehaviour : Behaviour { }
 
-    public class Transform : Component, System.Collections.IEnumerable {
+    public class Transform : Component {
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
         public Transform root => parent == null ? this : parent.root;
         public Vector3 localPosition = Vector3.zero, localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public System.Collections.IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Matrix4x4 localToWorldMatrix => (parent == null ? Matrix4x4.identity : parent.localToWorldMatrix) * Matrix4x4.TRS(localPosition, localRotation, localScale);
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
@@ -265,7 +259,7 @@ namespace StandIn {
         /// <summary>A frame in which the host acts first (the player's input), then Update, OnGUI and a repaint.</summary>
         public static void Step(Action input) => Step(FrameSeconds, input);
         public static void Step(float seconds, Action input = null) {
-            Time.frameCount++; Time.deltaTime = seconds; Time.unscaledTime += seconds;
+            Time.frameCount++; Time.unscaledTime += seconds;
             input?.Invoke();
             foreach (var b in Active()) b.Send("Update");
             keysDown.Clear();

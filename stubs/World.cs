@@ -71,7 +71,7 @@ namespace StandIn {
         static ItemDrop.ItemData.SharedData Item(ObjectDB db, GameObject holder, string id, string text, float food) {
             var item = Child(holder, id, typeof(ItemDrop));
             var shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
-            shared.m_name = "$item_" + id.ToLowerInvariant(); shared.m_food = food; shared.m_maxStackSize = food > 0 ? 20 : 50;
+            shared.m_name = "$item_" + id.ToLowerInvariant(); shared.m_food = food;
             Localization.instance.AddWord("item_" + id.ToLowerInvariant(), text);
             db.m_items.Add(item);
             return shared;
