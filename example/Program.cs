@@ -28,7 +28,7 @@ bool Run(string[] w, string rest) {
     switch (w[0]) {
         case "build": World.Build(World.HammerPiece("HH_RequestBoard"), At()); break;
         case "chest":
-            if (w.Length < 5 || w.Length % 2 == 0) return false;
+            if (w.Length < 5 || w.Length % 2 == 0 || w.Where((_, i) => i >= 3 && i % 2 == 1).Any(item => !ObjectDB.instance.GetItemPrefab(item))) return false;
             World.Chest(At(), Enumerable.Range(0, (w.Length - 3) / 2).Select(i => (w[3 + i * 2], int.Parse(w[4 + i * 2]))).ToArray()); break;
         case "ward": World.Ward(At(), F(3)); break;
         case "walk": World.Walk(At()); break;
