@@ -27,7 +27,7 @@ namespace UnityEngine {
             else o.destroyed = true;
         }
         /// <summary>Keeps the object's root when the world it was made in ends.</summary>
-        public static void DontDestroyOnLoad(Object o) { if (o is GameObject g || o is Component c && (g = c.gameObject) != null) g.transform.root.gameObject.kept = true; }
+        public static void DontDestroyOnLoad(Object o) { var g = o as GameObject ?? (o as Component)?.gameObject; if (g) g.transform.root.gameObject.kept = true; }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
