@@ -41,7 +41,7 @@ bool Run(string[] w, string rest) {
         case "field": if (!World.Field(int.Parse(w[1]))) Console.WriteLine("No such text field on screen."); break;
         case "type": Engine.Type(rest); break;
         case "key": Engine.Key(Enum.Parse<KeyCode>(w[1], true)); break;
-        case "wait": for (float end = Time.unscaledTime + F(1); Time.unscaledTime < end;) Engine.Step(); return true;
+        case "wait": Engine.Wait(F(1)); return true;
         case "config":
             var entry = w.Length == 3 ? plugin.Config[w[1]] : null;
             if (entry == null) return false;

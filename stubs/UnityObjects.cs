@@ -268,6 +268,9 @@ namespace StandIn {
             Gui(new Event { type = EventType.Repaint, screenMouse = GUI.lastMouse });
         }
 
+        /// <summary>Frame steps until that much time has passed.</summary>
+        public static void Wait(float seconds) { for (float end = Time.unscaledTime + seconds; Time.unscaledTime < end;) Step(); }
+
         static List<MonoBehaviour> Active() =>
             GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.enabled && b.awake).ToList();
 

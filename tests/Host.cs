@@ -21,7 +21,6 @@ namespace HearthHarvest.Tests {
             Engine.Type(text); Engine.Step();
         }
         internal static bool Shows(string text) => Engine.Screen.Any(d => d.Text.StartsWith(text, System.StringComparison.Ordinal));
-        internal static void Wait(float seconds) { for (float end = Time.unscaledTime + seconds; Time.unscaledTime < end;) Engine.Step(); }
         /// <summary>The encoded board kept on the board's ZDO, as its owner keeps it.</summary>
         internal static void Keep(Board board, string raw) => board.GetComponent<ZNetView>().GetZDO().Set(Board.Key, raw);
         internal static BoardData Kept(Board board) { Assert.True(BoardCodec.TryDecode(board.Raw, out var data)); return data; }

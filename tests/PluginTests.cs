@@ -38,7 +38,7 @@ namespace HearthHarvest.Tests {
             var jam = Host.Row(RequestKind.Kitchen, "Berry jam", "Recipe_BerryJam", 6, 2); jam.Note = "Bring jars";
             data.Entries.Add(jam); data.Entries.Add(Host.Row(RequestKind.Garden, "Carrots", "", 10, 3));
             Host.Keep(board, BoardCodec.Encode(data));
-            Host.Wait(3);
+            Engine.Wait(3);
             Assert.Equal("MEAL REQUESTS\n\nBerry jam\n4 still wanted", Host.Label(board, "HH_KitchenText"));
             Assert.Equal("GARDEN REQUESTS\nCarrots\n3 / 10", Host.Label(board, "HH_GardenText"));
             Assert.Equal("SHORTAGES\nBlueberries x 4\nRaspberries x 3", Host.Label(board, "HH_StockText"));

@@ -45,9 +45,9 @@ namespace HearthHarvest.Tests {
             var board = OpenWithGardenRequest();
             board.GetComponent<ZNetView>().GetZDO().SetOwner(99);
             Host.Click("Save changes");
-            Host.Wait(6);
+            Engine.Wait(6);
             Assert.True(Host.Shows("Saving..."));
-            Host.Wait(1.5f);
+            Engine.Wait(1.5f);
             Assert.True(Host.Shows("No confirmation received.") && Host.Shows("0 / 24"));
             Assert.Equal("", board.Raw);
         }
@@ -65,7 +65,7 @@ namespace HearthHarvest.Tests {
         public void AnUnreadableBoardIsShownAndNeverWritten() {
             Host.Load(); var board = Host.Build();
             Host.Keep(board, "not a board");
-            Host.Use(); Host.Wait(1.5f);
+            Host.Use(); Engine.Wait(1.5f);
             Assert.True(Host.Shows("This board's saved data is unreadable.") && !Host.Shows("+ Garden request"));
             Assert.Equal("BOARD UNAVAILABLE", Host.Label(board, "HH_KitchenText"));
             Assert.Equal("not a board", board.Raw);
@@ -75,15 +75,15 @@ namespace HearthHarvest.Tests {
         public void LabelsFollowWardsDistanceAndTheStockSetting() {
             var plugin = Host.Load(); var board = Host.Build();
             plugin.Config["ShowStorage"].SetSerializedValue("false");
-            Host.Wait(1.5f);
+            Engine.Wait(1.5f);
             Assert.StartsWith("Stock disabled\n", Host.Label(board, "HH_NotesText"));
-            World.Walk(new Vector3(2, 0, 12.5f)); Host.Wait(1);
+            World.Walk(new Vector3(2, 0, 12.5f)); Engine.Wait(1);
             Assert.Null(Host.Label(board, "HH_KitchenText"));
-            World.Walk(new Vector3(2, 0, 11)); Host.Wait(1);
+            World.Walk(new Vector3(2, 0, 11)); Engine.Wait(1);
             Assert.StartsWith("MEAL REQUESTS", Host.Label(board, "HH_KitchenText"));
-            var ward = World.Ward(new Vector3(2, 0, 0), 5); Host.Wait(1.5f);
+            var ward = World.Ward(new Vector3(2, 0, 0), 5); Engine.Wait(1.5f);
             Assert.Equal("PRIVATE BOARD", Host.Label(board, "HH_KitchenText"));
-            ward.AddPermitted(World.PlayerId); Host.Wait(1.5f);
+            ward.AddPermitted(World.PlayerId); Engine.Wait(1.5f);
             Assert.StartsWith("MEAL REQUESTS", Host.Label(board, "HH_KitchenText"));
         }
 
@@ -95,7 +95,7 @@ namespace HearthHarvest.Tests {
             Assert.Equal(new[] { "Honey mead base", "Uncooked berry pie" }, Catalog.Recipes("D B").Select(r => Catalog.Name(r.m_item)));
             Assert.NotNull(Catalog.Find("Recipe_Club")); Assert.Null(Catalog.Find("Recipe_Missing"));
             var data = new BoardData(); data.Entries.Add(Host.Row(RequestKind.Kitchen, "Stew", "Recipe_MushroomStew", 3));
-            Host.Keep(board, BoardCodec.Encode(data)); Host.Wait(1.5f);
+            Host.Keep(board, BoardCodec.Encode(data)); Engine.Wait(1.5f);
             Assert.EndsWith("\nRecipe unknown", Host.Label(board, "HH_StockText"));
             Assert.EndsWith("\n1 recipe(s) unknown", Host.Label(board, "HH_NotesText"));
         }
