@@ -5,13 +5,12 @@ using Xunit;
 
 namespace HearthHarvest.Tests {
     public class CodecTests {
-        static Entry Row(RequestKind kind, string title) => new Entry { Id = System.Guid.NewGuid().ToString("N"), Kind = kind, Title = title, Target = 6, Progress = 2 };
 
         [Fact]
         public void RoundTripKeepsEveryField() {
             var board = new BoardData { Revision = 3 };
-            var row = Row(RequestKind.Kitchen, "Berry jam"); row.Prefab = "BerryJam"; row.Recipe = "Recipe_BerryJam"; row.Note = "For the feast"; row.Checks = 5; row.Complete = true;
-            board.Entries.Add(row); board.Entries.Add(Row(RequestKind.Garden, "Carrots"));
+            var row = Host.Row(RequestKind.Kitchen, "Berry jam", "Recipe_BerryJam", 6, 2); row.Prefab = "BerryJam"; row.Note = "For the feast"; row.Checks = 5; row.Complete = true;
+            board.Entries.Add(row); board.Entries.Add(Host.Row(RequestKind.Garden, "Carrots", "", 6, 2));
             Assert.True(BoardCodec.TryDecode(BoardCodec.Encode(board), out var back));
             Assert.Equal(3, back.Revision);
             Assert.Equal(BoardCodec.Encode(board), BoardCodec.Encode(back));
@@ -20,7 +19,7 @@ namespace HearthHarvest.Tests {
                 (first.Id, first.Kind, first.Title, first.Prefab, first.Recipe, first.Note, first.Target, first.Progress, first.Checks, first.Complete));
         }
     
-        static BoardData One(Action<Entry> change) { var d = new BoardData(); var e = Row(RequestKind.Garden, "Flax"); change(e); d.Entries.Add(e); return d; }
+        static BoardData One(Action<Entry> change) { var d = new BoardData(); var e = Host.Row(RequestKind.Garden, "Flax", "", 6, 2); change(e); d.Entries.Add(e); return d; }
 
         [Fact]
         public void ValidRefusesBadIdsKindsRangesTextAndRowCounts() {
@@ -32,7 +31,7 @@ namespace HearthHarvest.Tests {
             };
             Assert.All(bad, d => { Assert.False(BoardCodec.Valid(d)); Assert.Throws<InvalidDataException>(() => BoardCodec.Encode(d)); });
             var twice = One(e => { }); twice.Entries.Add(twice.Entries[0].Copy());
-            var many = new BoardData(); for (int i = 0; i < 25; i++) many.Entries.Add(Row(RequestKind.Kitchen, "Jam"));
+            var many = new BoardData(); for (int i = 0; i < 25; i++) many.Entries.Add(Host.Row(RequestKind.Kitchen, "Jam", "", 6, 2));
             Assert.False(BoardCodec.Valid(twice) || BoardCodec.Valid(many));
             many.Entries.RemoveAt(0); Assert.True(BoardCodec.Valid(many));
         }
