@@ -20,10 +20,11 @@ namespace HearthHarvest {
         public const int MaxRows=24, MaxEncoded=16000;
         static readonly UTF8Encoding Utf8=new UTF8Encoding(false,true);
         /// <summary>
-        /// Drops control characters and angle brackets so text cannot carry TextMeshPro tags; stops
-        /// once max characters are kept, and null gives "".
+        /// Drops control characters, lone surrogates and angle brackets so text cannot carry TextMeshPro
+        /// tags and always encodes; stops once max characters are kept, never inside a surrogate pair,
+        /// and null gives "".
         /// </summary>
-        public static string Clean(string s,int max){if(s==null)return "";var b=new StringBuilder();foreach(char c in s){if(!char.IsControl(c)&&c!='<'&&c!='>')b.Append(c);if(b.Length==max)break;}return b.ToString();}
+        public static string Clean(string s,int max){if(s==null)return "";var b=new StringBuilder();for(int i=0;i<s.Length;i++){char c=s[i];if(char.IsHighSurrogate(c)&&i+1<s.Length&&char.IsLowSurrogate(s[i+1])){if(b.Length+2>max)break;b.Append(c).Append(s[++i]);}else if(!char.IsSurrogate(c)&&!char.IsControl(c)&&c!='<'&&c!='>')b.Append(c);if(b.Length==max)break;}return b.ToString();}
         /// <summary>
         /// Ids must be 32-digit "N" GUIDs, unique by ordinal compare; Kind is 0 or 1, Target 1 to
         /// 9999, Progress 0 to Target.
