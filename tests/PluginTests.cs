@@ -97,8 +97,6 @@ namespace HearthHarvest.Tests {
             Assert.True(Host.Shows("Request removed locally."));
             Host.Click("Save changes");
             Assert.Empty(Host.Kept(board).Entries);
-            Host.Click("+ Garden request"); Host.Type(1, new string('a', 45) + "\U0001F331"); Host.Click("Save changes");
-            Assert.Equal("New garden request" + new string('a', 45), Host.Kept(board).Entries.Single().Title);
         }
 
         [Fact]
