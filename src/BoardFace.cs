@@ -22,10 +22,10 @@ namespace HearthHarvest {
 
         internal static void Tick(){
             float now=Time.unscaledTime;if(now<nextTick)return;nextTick=now+.5f;
-            var local=Player.m_localPlayer;if(!(bool)local)return;
+            var local=Player.m_localPlayer;if(!local)return;
             BoardFace scannable=null;float best=float.MaxValue;
             foreach(var f in faces){
-                if(!(bool)f||!(bool)f.board||!f.board.Ready)continue;
+                if(!f||!f.board||!f.board.Ready)continue;
                 float d=(local.GetEyePoint()-f.transform.position).sqrMagnitude;
                 // 144 is 12 units squared; farther boards hide their labels and drop their stock.
                 if(d>144f){f.DistanceVisible(false);continue;}
@@ -35,7 +35,7 @@ namespace HearthHarvest {
                 // Only the nearest board with both ward and storage access is scanned.
                 if(ward&&d<best&&Access.Allowed(f.board,local)){best=d;scannable=f;}
             }
-            if(!(bool)scannable||!Plugin.Instance.ShowStorage.Value||now<nextScan)return;
+            if(!scannable||!Plugin.Instance.ShowStorage.Value||now<nextScan)return;
             // A snapshot taken for the same player within the last 10s is reused.
             if(scannable.stock!=null&&scannable.stockPlayer==local.GetPlayerID()&&now-scannable.stockTime<10f)return;
             nextScan=now+2f; // one bounded scan per cadence across every open board
@@ -44,7 +44,7 @@ namespace HearthHarvest {
         }
         void DistanceVisible(bool visible){
             if(distant==!visible)return;distant=!visible;
-            foreach(var label in new[]{kitchen,garden,stockText,meal,notes})if((bool)label)label.enabled=visible;
+            foreach(var label in new[]{kitchen,garden,stockText,meal,notes})if(label)label.enabled=visible;
             // Clearing the signature and read time makes the next Render redraw at once.
             lastRender="";nextRead=0;
             if(!visible){stock=null;stockTime=-1f;}
@@ -53,15 +53,15 @@ namespace HearthHarvest {
         /// <summary>
         /// The player id lets Render drop a snapshot taken for a different player.
         /// </summary>
-        internal void Accept(StorageSnapshot snapshot){stock=snapshot;stockTime=Time.unscaledTime;stockPlayer=(bool)Player.m_localPlayer?Player.m_localPlayer.GetPlayerID():0;lastRender="";}
-        internal static void Accept(Board target,StorageSnapshot snapshot){if((bool)target)target.GetComponent<BoardFace>()?.Accept(snapshot);}
+        internal void Accept(StorageSnapshot snapshot){stock=snapshot;stockTime=Time.unscaledTime;stockPlayer=Player.m_localPlayer?Player.m_localPlayer.GetPlayerID():0;lastRender="";}
+        internal static void Accept(Board target,StorageSnapshot snapshot){if(target)target.GetComponent<BoardFace>()?.Accept(snapshot);}
         void UpdateNotes(string freshness,bool known){Put(notes,freshness+"\n"+(known?stock.Included+" accessible chests":"No fresh count")+"\n"+(cachedUnavailable>0?cachedUnavailable+" recipe(s) unknown":Short(cachedNote,18)));}
         /// <summary>
         /// The result stays within max characters, ellipsis included: max 18 keeps 17 characters
         /// plus "…".
         /// </summary>
         static string Short(string s,int max){return!string.IsNullOrEmpty(s)&&s.Length>max?s.Substring(0,max-1)+"…":s??"";}
-        static void Put(TMP_Text t,string text){if((bool)t&&t.text!=text)t.text=text;}
+        static void Put(TMP_Text t,string text){if(t&&t.text!=text)t.text=text;}
 
         void Render(float now,Player p,bool allowed,bool force=false){
             // Redraws at most once a second unless forced.
@@ -96,7 +96,7 @@ namespace HearthHarvest {
             var needed=new Dictionary<string,Need>(System.StringComparer.Ordinal);int unavailable=0;
             // Recipes that are missing, need only one ingredient or yield under one count as
             // unknown instead of guessing amounts.
-            foreach(var request in meals){int remaining=Math.Max(0,request.Target-request.Progress);if(remaining==0)continue;var recipe=Catalog.Find(request.Recipe);if(!(bool)recipe||recipe.m_resources==null||recipe.m_requireOnlyOneIngredient||recipe.m_amount<1){unavailable++;continue;}
+            foreach(var request in meals){int remaining=Math.Max(0,request.Target-request.Progress);if(remaining==0)continue;var recipe=Catalog.Find(request.Recipe);if(!recipe||recipe.m_resources==null||recipe.m_requireOnlyOneIngredient||recipe.m_amount<1){unavailable++;continue;}
                 int batches=BoardCodec.Batches(remaining,recipe.m_amount);
                 foreach(var req in recipe.m_resources){if(req==null||req.m_resItem==null)continue;string id=req.m_resItem.name;
                     if(!needed.TryGetValue(id,out var e)){e=new Need{Id=id,Name=Catalog.Name(req.m_resItem)};needed.Add(id,e);}

@@ -29,7 +29,7 @@ namespace HearthHarvest {
         /// Ids must be 32-digit "N" GUIDs, unique by ordinal compare; Kind is 0 or 1, Target 1 to
         /// 9999, Progress 0 to Target.
         /// </summary>
-        public static bool Valid(BoardData d){if(d==null||d.Revision<0||d.Entries==null||d.Entries.Count>MaxRows)return false;var ids=new HashSet<string>(System.StringComparer.Ordinal);foreach(var e in d.Entries){System.Guid _;if(e==null||!System.Guid.TryParseExact(e.Id,"N",out _)||!ids.Add(e.Id)||(int)e.Kind<0||(int)e.Kind>1||e.Target<1||e.Target>9999||e.Progress<0||e.Progress>e.Target||e.Checks<0)return false;if(!Text(e.Title,64)||e.Title.Length==0||!Text(e.Note,160)||!Text(e.Prefab,100)||!Text(e.Recipe,100))return false;}return true;}
+        public static bool Valid(BoardData d){if(d==null||d.Revision<0||d.Entries==null||d.Entries.Count>MaxRows)return false;var ids=new HashSet<string>(System.StringComparer.Ordinal);foreach(var e in d.Entries){if(e==null||!System.Guid.TryParseExact(e.Id,"N",out _)||!ids.Add(e.Id)||(int)e.Kind<0||(int)e.Kind>1||e.Target<1||e.Target>9999||e.Progress<0||e.Progress>e.Target||e.Checks<0)return false;if(!Text(e.Title,64)||e.Title.Length==0||!Text(e.Note,160)||!Text(e.Prefab,100)||!Text(e.Recipe,100))return false;}return true;}
         /// <summary>
         /// A string passes only if cleaning would leave it unchanged.
         /// </summary>

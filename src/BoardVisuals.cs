@@ -678,8 +678,7 @@ FaceAnchor(root, "HH_NotesText", 1415, 655, 325, 178, sign, owner);
     }
     static void Mesh(Transform root, string name, Vector3[] v, Vector2[] uv, int[] tri, Material mat, OwnedArt owner)
     {
-        var autoMesh = new Mesh(); autoMesh.name = name;
-        var mesh = owner.Own(autoMesh);
+        var mesh = owner.Own(new Mesh { name = name });
         // Normals are recalculated per vertex, which is why the two-sided shapes duplicate their
         // vertices.
         mesh.vertices = v; mesh.uv = uv; mesh.triangles = tri; mesh.RecalculateNormals(); mesh.RecalculateBounds();
