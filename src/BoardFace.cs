@@ -102,7 +102,7 @@ namespace HearthHarvest {
                     if(!needed.TryGetValue(id,out var e)){e=new Need{Id=id,Name=Catalog.Name(req.m_resItem)};needed.Add(id,e);}
                     // Summed in long and capped at int.MaxValue so many large requests cannot
                     // overflow.
-                    e.Amount=Math.Min(2147483647L,e.Amount+(long)Math.Max(0,req.GetAmount(1))*batches);}}
+                    e.Amount=Math.Min(int.MaxValue,e.Amount+(long)Math.Max(0,req.GetAmount(1))*batches);}}
             // Largest shortage first, ties by name, so the two shown lines are stable.
             var shortages=needed.Values.Select(n=>new{Need=n,Amount=knownStock?Math.Max(0L,n.Amount-stock.Count(n.Id)):n.Amount}).Where(x=>x.Amount>0).OrderByDescending(x=>x.Amount).ThenBy(x=>x.Need.Name).ToArray();
             string shortTitle=!knownStock?"NEEDED (stock ?)":(age>15?"LAST SHORTAGES":"SHORTAGES");

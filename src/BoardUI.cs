@@ -46,7 +46,7 @@ internal sealed class BoardUI {
  /// The limit is 24 entries. A null recipe makes a garden request with empty Recipe and Prefab. The
  /// Id is 32 hex digits.
  /// </summary>
- void Add(Recipe recipe){if(data.Entries.Count>=24)return;var entry=new Entry{Id=Guid.NewGuid().ToString("N"),Kind=kind,Title=recipe?BoardCodec.Clean(Catalog.Name(recipe.m_item),64):"New garden request",Recipe=recipe?recipe.name:"",Prefab=recipe?recipe.m_item.name:"",Target=1};data.Entries.Add(entry);selected=data.Entries.Count-1;amount="1";adding=false;dirty=true;}
+ void Add(Recipe recipe){if(data.Entries.Count>=BoardCodec.MaxRows)return;var entry=new Entry{Id=Guid.NewGuid().ToString("N"),Kind=kind,Title=recipe?BoardCodec.Clean(Catalog.Name(recipe.m_item),64):"New garden request",Recipe=recipe?recipe.name:"",Prefab=recipe?recipe.m_item.name:"",Target=1};data.Entries.Add(entry);selected=data.Entries.Count-1;amount="1";adding=false;dirty=true;}
  /// <summary>
  /// Rebuilt on every Draw from the active skin, which is swapped for the art skin just before.
  /// </summary>
@@ -75,7 +75,7 @@ internal sealed class BoardUI {
    GUI.backgroundColor=Color.white;GUI.EndScrollView();
    if(data.Entries.Count==0)GUI.Label(new Rect(47,165,310,130),"Nothing pinned yet. Add a kitchen dish or a garden request for the village.",label);
    // The garden button pins at once. The kitchen button opens the recipe picker instead.
-   GUI.enabled=!pending&&data.Entries.Count<24;if(Button(new Rect(35,603,166,38),"+ Kitchen dish")){Catalog.Refresh();kind=RequestKind.Kitchen;adding=true;query="";selected=-1;}if(Button(new Rect(210,603,166,38),"+ Garden request")){kind=RequestKind.Garden;Add(null);}GUI.enabled=!pending;
+   GUI.enabled=!pending&&data.Entries.Count<BoardCodec.MaxRows;if(Button(new Rect(35,603,166,38),"+ Kitchen dish")){Catalog.Refresh();kind=RequestKind.Kitchen;adding=true;query="";selected=-1;}if(Button(new Rect(210,603,166,38),"+ Garden request")){kind=RequestKind.Garden;Add(null);}GUI.enabled=!pending;
    if(adding)AddPanel();else if(selected>=0&&selected<data.Entries.Count)Details();else GUI.Label(new Rect(422,155,620,125),"Choose a request to view its recipe, leave a note or record progress.\n\nNothing here consumes items or crafts automatically.",label);
    GUI.Label(new Rect(34,674,750,48),pending?"Saving...":status,footer);
    GUI.enabled=!pending;if(Button(new Rect(810,683,120,34),"Reload")){Load(Target.Raw);status="Reloaded. Unsaved edits discarded.";}
