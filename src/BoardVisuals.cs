@@ -182,23 +182,23 @@ CombineDecorations(board.transform, assets);
             // This skips near-flat pieces, which would otherwise produce a huge scale from the
             // division below.
             if (b.size.y < .001f || b.size.x < .001f) continue;
-            var sheet = i % 2 == 1;
+            var lower = i % 2 == 1;
             // The first two pieces hang on the right side (+x), the last two on the left. Odd
             // indices hang lower and are smaller.
             var side = i < 2 ? 1f : -1f;
             // Fits the piece inside the target height and a .115 width, taking whichever limit is
             // tighter. Example: bounds .5 high and .3 wide at target .23 give min(.46, .383) =
             // .383.
-            var scale = Mathf.Min((sheet ? .19f : .23f) / b.size.y, .115f / b.size.x);
+            var scale = Mathf.Min((lower ? .19f : .23f) / b.size.y, .115f / b.size.x);
             var copy = new GameObject("HH native spice herbs " + i);
             copy.transform.SetParent(parent, false);
-            copy.transform.localPosition = new Vector3(side * .463f, sheet ? .025f : .145f, .165f);
-            copy.transform.localRotation = Quaternion.Euler(0, side * (sheet ? -12f : 8f), side * (sheet ? -5f : 4f));
+            copy.transform.localPosition = new Vector3(side * .463f, lower ? .025f : .145f, .165f);
+            copy.transform.localRotation = Quaternion.Euler(0, side * (lower ? -12f : 8f), side * (lower ? -5f : 4f));
             // Depth is doubled so the flattened rack piece reads as a bundle from the side.
             copy.transform.localScale = new Vector3(scale, scale, scale * 2f);
 
             // Own one small board-space mounting peg.
-            var pegCenter = new Vector3(side * .463f, sheet ? .025f : .145f, .165f);
+            var pegCenter = new Vector3(side * .463f, lower ? .025f : .145f, .165f);
             Beam(parent, "HH herb mounting peg " + i, new Vector3(side * .478f, pegCenter.y, .147f), new Vector3(.012f, .010f, .054f), iron, owner);
             var wrap = new Vector3[13];
             for (var w = 0; w < wrap.Length; w++)
